@@ -10,21 +10,26 @@ namespace TestDAQ_CSharp
     /// </summary>
     internal static unsafe class ZeroedMemory
     {
-        public static void* Allocate(long Bytes)
+        public static T* Allocate<T>(long Count) where T : unmanaged
         {
+            long Bytes = Count * sizeof(T);
             byte* p = (byte*)Marshal.AllocHGlobal(new IntPtr(Bytes));
             for (long i = 0; i < Bytes; i++)
             {
                 p[i] = 0;
             }
-            return p;
+            return (T*)p;
         }
 
-        public static void Free(void* p)
+        /// <summary>
+        /// Frees the block and clears the pointer, so a second call does no harm.
+        /// </summary>
+        public static void Free<T>(ref T* p) where T : unmanaged
         {
             if (p != null)
             {
                 Marshal.FreeHGlobal((IntPtr)p);
+                p = null;
             }
         }
     }
@@ -50,24 +55,24 @@ namespace TestDAQ_CSharp
 
         public static void AllocateMemory()
         {
-            pChannelNo = (Int16*)ZeroedMemory.Allocate(ChannelListLength * sizeof(Int16));
-            pHighLimit = (double*)ZeroedMemory.Allocate(MaxChannels * sizeof(double));
-            pLowLimit = (double*)ZeroedMemory.Allocate(MaxChannels * sizeof(double));
-            pTerminalConfiguration = (Int16*)ZeroedMemory.Allocate(MaxChannels * sizeof(Int16));
-            pCouplingType = (Int16*)ZeroedMemory.Allocate(MaxChannels * sizeof(Int16));
-            pReservedDouble = (double*)ZeroedMemory.Allocate(ReservedCount * sizeof(double));
-            pReservedDWORD = (UInt32*)ZeroedMemory.Allocate(ReservedCount * sizeof(UInt32));
+            pChannelNo = ZeroedMemory.Allocate<Int16>(ChannelListLength);
+            pHighLimit = ZeroedMemory.Allocate<double>(MaxChannels);
+            pLowLimit = ZeroedMemory.Allocate<double>(MaxChannels);
+            pTerminalConfiguration = ZeroedMemory.Allocate<Int16>(MaxChannels);
+            pCouplingType = ZeroedMemory.Allocate<Int16>(MaxChannels);
+            pReservedDouble = ZeroedMemory.Allocate<double>(ReservedCount);
+            pReservedDWORD = ZeroedMemory.Allocate<UInt32>(ReservedCount);
         }
 
         public static void FreeMemory()
         {
-            ZeroedMemory.Free(pChannelNo); pChannelNo = null;
-            ZeroedMemory.Free(pHighLimit); pHighLimit = null;
-            ZeroedMemory.Free(pLowLimit); pLowLimit = null;
-            ZeroedMemory.Free(pTerminalConfiguration); pTerminalConfiguration = null;
-            ZeroedMemory.Free(pCouplingType); pCouplingType = null;
-            ZeroedMemory.Free(pReservedDouble); pReservedDouble = null;
-            ZeroedMemory.Free(pReservedDWORD); pReservedDWORD = null;
+            ZeroedMemory.Free(ref pChannelNo);
+            ZeroedMemory.Free(ref pHighLimit);
+            ZeroedMemory.Free(ref pLowLimit);
+            ZeroedMemory.Free(ref pTerminalConfiguration);
+            ZeroedMemory.Free(ref pCouplingType);
+            ZeroedMemory.Free(ref pReservedDouble);
+            ZeroedMemory.Free(ref pReservedDWORD);
         }
     }
 
@@ -88,14 +93,14 @@ namespace TestDAQ_CSharp
 
         public static void AllocateMemory()
         {
-            pReservedDouble = (double*)ZeroedMemory.Allocate(ReservedCount * sizeof(double));
-            pReservedDWORD = (UInt32*)ZeroedMemory.Allocate(ReservedCount * sizeof(UInt32));
+            pReservedDouble = ZeroedMemory.Allocate<double>(ReservedCount);
+            pReservedDWORD = ZeroedMemory.Allocate<UInt32>(ReservedCount);
         }
 
         public static void FreeMemory()
         {
-            ZeroedMemory.Free(pReservedDouble); pReservedDouble = null;
-            ZeroedMemory.Free(pReservedDWORD); pReservedDWORD = null;
+            ZeroedMemory.Free(ref pReservedDouble);
+            ZeroedMemory.Free(ref pReservedDWORD);
         }
     }
 
@@ -127,32 +132,32 @@ namespace TestDAQ_CSharp
         public static void AllocateMemory()
         {
             long Samples = (long)RecordBufferCount * SamplingParameters.RecordLength * SamplingParameters.SamplingChannels;
-            ppRecordData = (byte*)ZeroedMemory.Allocate(Samples * (SamplingParameters.SamplingBitResolution / 8));
-            pRecordDataCount = (Int32*)ZeroedMemory.Allocate(RecordBufferCount * sizeof(Int32));
-            RecordedTriggerLevelBefore = (double*)ZeroedMemory.Allocate(RecordBufferCount * sizeof(double));
-            RecordedTriggerLevelAfter = (double*)ZeroedMemory.Allocate(RecordBufferCount * sizeof(double));
-            RecordedTriggerLevel = (double*)ZeroedMemory.Allocate(RecordBufferCount * sizeof(double));
-            RecordedTimeStampInSeconds = (UInt32*)ZeroedMemory.Allocate(RecordBufferCount * sizeof(UInt32));
-            RecordedTimeStampInMilliSeconds = (UInt32*)ZeroedMemory.Allocate(RecordBufferCount * sizeof(UInt32));
-            Status = (Int32*)ZeroedMemory.Allocate(RecordBufferCount * sizeof(Int32));
-            pReservedDouble = (double*)ZeroedMemory.Allocate(ReservedCount * sizeof(double));
-            pReservedDWORD = (UInt32*)ZeroedMemory.Allocate(ReservedCount * sizeof(UInt32));
-            pCalibratedData = (double*)ZeroedMemory.Allocate(Samples * sizeof(double));
+            ppRecordData = ZeroedMemory.Allocate<byte>(Samples * (SamplingParameters.SamplingBitResolution / 8));
+            pRecordDataCount = ZeroedMemory.Allocate<Int32>(RecordBufferCount);
+            RecordedTriggerLevelBefore = ZeroedMemory.Allocate<double>(RecordBufferCount);
+            RecordedTriggerLevelAfter = ZeroedMemory.Allocate<double>(RecordBufferCount);
+            RecordedTriggerLevel = ZeroedMemory.Allocate<double>(RecordBufferCount);
+            RecordedTimeStampInSeconds = ZeroedMemory.Allocate<UInt32>(RecordBufferCount);
+            RecordedTimeStampInMilliSeconds = ZeroedMemory.Allocate<UInt32>(RecordBufferCount);
+            Status = ZeroedMemory.Allocate<Int32>(RecordBufferCount);
+            pReservedDouble = ZeroedMemory.Allocate<double>(ReservedCount);
+            pReservedDWORD = ZeroedMemory.Allocate<UInt32>(ReservedCount);
+            pCalibratedData = ZeroedMemory.Allocate<double>(Samples);
         }
 
         public static void FreeMemory()
         {
-            ZeroedMemory.Free(ppRecordData); ppRecordData = null;
-            ZeroedMemory.Free(pRecordDataCount); pRecordDataCount = null;
-            ZeroedMemory.Free(RecordedTriggerLevelBefore); RecordedTriggerLevelBefore = null;
-            ZeroedMemory.Free(RecordedTriggerLevelAfter); RecordedTriggerLevelAfter = null;
-            ZeroedMemory.Free(RecordedTriggerLevel); RecordedTriggerLevel = null;
-            ZeroedMemory.Free(RecordedTimeStampInSeconds); RecordedTimeStampInSeconds = null;
-            ZeroedMemory.Free(RecordedTimeStampInMilliSeconds); RecordedTimeStampInMilliSeconds = null;
-            ZeroedMemory.Free(Status); Status = null;
-            ZeroedMemory.Free(pReservedDouble); pReservedDouble = null;
-            ZeroedMemory.Free(pReservedDWORD); pReservedDWORD = null;
-            ZeroedMemory.Free(pCalibratedData); pCalibratedData = null;
+            ZeroedMemory.Free(ref ppRecordData);
+            ZeroedMemory.Free(ref pRecordDataCount);
+            ZeroedMemory.Free(ref RecordedTriggerLevelBefore);
+            ZeroedMemory.Free(ref RecordedTriggerLevelAfter);
+            ZeroedMemory.Free(ref RecordedTriggerLevel);
+            ZeroedMemory.Free(ref RecordedTimeStampInSeconds);
+            ZeroedMemory.Free(ref RecordedTimeStampInMilliSeconds);
+            ZeroedMemory.Free(ref Status);
+            ZeroedMemory.Free(ref pReservedDouble);
+            ZeroedMemory.Free(ref pReservedDWORD);
+            ZeroedMemory.Free(ref pCalibratedData);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using TestDAQ_CSharp;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
