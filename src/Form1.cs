@@ -347,7 +347,7 @@ namespace TestDAQ_CSharp
                 return;
             }
             // This must come before SetDAQData, which receives pointers into this memory. The
-            // memory is freed by the stop-message handler.
+            // memory is freed by the stop-message handler, or below when Start fails.
             DAQData.AllocateMemory();
             DAQLV.SetSamplingParameters(SamplingParameters.SamplingFrequency,
                                         SamplingParameters.SamplingChannels,
@@ -396,6 +396,7 @@ namespace TestDAQ_CSharp
                         MessageBox.Show("Fail to start DAQ!");
                         break;
                 }//End Of switch (iRet)
+                DAQData.FreeMemory();
                 RunFlag = false;
                 return;
             }//End Of Failure !

@@ -13,6 +13,7 @@ namespace TestDAQ_CSharp
         const int MessageStopped = 1026;
 
         public static int DAQType = -1;
+        public static bool CardPresent = true;  // a test may unplug the simulated card
         static UInt16 SamplingChannels;
         static UInt16 SamplingBitResolution;
         static Int32 RecordLength;
@@ -65,11 +66,15 @@ namespace TestDAQ_CSharp
         }
 
         /// <summary>
-        /// Returns 0 when started, or -1 (Fail to start DAQ) when no data block was set or the
-        /// non-shareable device is already running.
+        /// Returns 0 when started, -4 (DAQ card not found) when the card is unplugged, or -1 (Fail
+        /// to start DAQ) when no data block was set or the non-shareable device is already running.
         /// </summary>
         public static int Start()
         {
+            if (!CardPresent)
+            {
+                return -4;
+            }
             if (ppRecordData == null || Running)
             {
                 return -1;

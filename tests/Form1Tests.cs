@@ -183,6 +183,22 @@ namespace TestDAQ_CSharp.Tests
         }
 
         [Fact]
+        public void AFailedStartFreesItsDataAndTheRetryStarts()
+        {
+            // The failure's message box is closed as soon as it shows.
+            Timer CloseMessage = new Timer { Interval = 10 };
+            CloseMessage.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != Form).ToList().ForEach(f => f.Close());
+            CloseMessage.Start();
+            DAQLV.CardPresent = false;
+            StartStop.PerformClick();
+            DAQLV.CardPresent = true;
+            CloseMessage.Dispose();
+            Assert.False(Form.RunFlag);
+            Assert.True(DAQData.ppRecordData == null);
+            StartCapture(0, 0);
+        }
+
+        [Fact]
         public void StartBeforeTheStopIsReportedIsRefusedAndTheNextClickStarts()
         {
             StartCapture(0, 0);
