@@ -67,8 +67,8 @@ namespace TestDAQ_CSharp
         }
         /// <summary>
         /// This runs every 10 ms once a buffer has been handled. It acknowledges buffer 0 only
-        /// after the paint has cleared DisplayInProgress and capture is still running, then stops
-        /// itself. Until then it keeps ticking.
+        /// once DisplayInProgress is clear (after the paint, or at once while minimized) and
+        /// capture is still running, then stops itself. Until then it keeps ticking.
         /// </summary>
         private void DisplayInProgressTimerEvent(object source, EventArgs e)
         {
@@ -587,8 +587,9 @@ namespace TestDAQ_CSharp
                             int j;
                             // This flag is set here and cleared at the end of Form1_Paint. The
                             // timer started below waits on it, and SetParametersAndStart refuses
-                            // to start while it is set.
-                            DisplayInProgress = true;
+                            // to start while it is set. A minimized window gets no paint, so the
+                            // flag stays clear and the next buffer is acknowledged at once.
+                            DisplayInProgress = (this.WindowState != FormWindowState.Minimized);
                             // Modes 2 and 3 take a single buffer: capture is stopped before the
                             // data are processed, so later buffer messages are ignored. Every
                             // device case sets mode 0.
@@ -642,7 +643,7 @@ namespace TestDAQ_CSharp
                                 }//End Of SamplingChannels > 1
                             }
                             // Invalidate only queues the paint. The timer started next waits for
-                            // that paint to finish.
+                            // that paint to finish, unless the window is minimized.
                             this.Invalidate();
                             DisplayInProgressTimer.Start();
                         }//End Of pRecordDataCount[WhichBuffer]
