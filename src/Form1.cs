@@ -130,7 +130,7 @@ namespace TestDAQ_CSharp
                     SamplingParameters.DeviceNo = 0;          /* Unit: NA */
                     *SamplingParameters.pChannelNo = (Int16)0;         	// Unit: NA, Integer,  0 <= pChannelNo[2] <= 15 or 32767(ALL CHANNELS)
                     *(Int16*)((long)(SamplingParameters.pChannelNo) + (long)(sizeof(Int16))) = (Int16)1;
-                    (*SamplingParameters.pHighLimit) = (double)(1.0);		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
+                    (*SamplingParameters.pHighLimit) = 1.0;		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
                     *(double*)((long)(SamplingParameters.pHighLimit) + (long)(sizeof(double))) = (double)(1);
                     *SamplingParameters.pLowLimit = (double)(-1);		// Unit: EU(Engineering Unit,V, Pa,), Float, Low < High
                     *(double*)((long)(SamplingParameters.pLowLimit) + (long)(sizeof(double))) = (double)(-1);
@@ -167,7 +167,7 @@ namespace TestDAQ_CSharp
                     *(Int16*)((long)(SamplingParameters.pChannelNo) + 16 * (long)(sizeof(Int16))) = (Int16)0;
                     *(Int16*)((long)(SamplingParameters.pChannelNo) + 17 * (long)(sizeof(Int16))) = (Int16)1;
                     *(Int16*)((long)(SamplingParameters.pChannelNo) + 18 * (long)(sizeof(Int16))) = unchecked((Int16)0xFFFF);
-                    (*SamplingParameters.pHighLimit) = (double)(1.0);		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
+                    (*SamplingParameters.pHighLimit) = 1.0;		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
                     *(double*)((long)(SamplingParameters.pHighLimit) + (long)(sizeof(double))) = (double)(1);
                     *SamplingParameters.pLowLimit = (double)(-1);		// Unit: EU(Engineering Unit,V, Pa,), Float, Low < High
                     *(double*)((long)(SamplingParameters.pLowLimit) + (long)(sizeof(double))) = (double)(-1);
@@ -199,7 +199,7 @@ namespace TestDAQ_CSharp
                     SamplingParameters.DeviceNo = 0;          /* Unit: NA */
                     *SamplingParameters.pChannelNo = (Int16)0;         	// Unit: NA, Integer,  0 <= pChannelNo[2] <= 15 or 32767(ALL CHANNELS)
                     *(Int16*)((long)(SamplingParameters.pChannelNo) + (long)(sizeof(Int16))) = (Int16)1;
-                    (*SamplingParameters.pHighLimit) = (double)(10.0);		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
+                    (*SamplingParameters.pHighLimit) = 10.0;		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
                     *(double*)((long)(SamplingParameters.pHighLimit) + (long)(sizeof(double))) = (double)(10);
                     *SamplingParameters.pLowLimit = (double)(-10);		// Unit: EU(Engineering Unit,V, Pa,), Float, Low < High
                     *(double*)((long)(SamplingParameters.pLowLimit) + (long)(sizeof(double))) = (double)(-10);
@@ -233,7 +233,7 @@ namespace TestDAQ_CSharp
                     SamplingParameters.DeviceNo = 0;          /* Unit: NA */
                     *SamplingParameters.pChannelNo = (Int16)0;         	// Unit: NA, Integer,  0 <= pChannelNo[2] <= 15 or 32767(ALL CHANNELS)
                     *(Int16*)((long)(SamplingParameters.pChannelNo) + (long)(sizeof(Int16))) = (Int16)1;
-                    (*SamplingParameters.pHighLimit) = (double)(20.0);		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
+                    (*SamplingParameters.pHighLimit) = 20.0;		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
                     *(double*)((long)(SamplingParameters.pHighLimit) + (long)(sizeof(double))) = (double)(20);
                     *SamplingParameters.pLowLimit = (double)(-20);		// Unit: EU(Engineering Unit,V, Pa,), Float, Low < High
                     *(double*)((long)(SamplingParameters.pLowLimit) + (long)(sizeof(double))) = (double)(-20);
@@ -272,7 +272,7 @@ namespace TestDAQ_CSharp
                     SamplingParameters.DeviceNo = 0;          /* Unit: NA */
                     *SamplingParameters.pChannelNo = (Int16)0;         	// Unit: NA, Integer,  0 <= pChannelNo[2] <= 15 or 32767(ALL CHANNELS)
                     *(Int16*)((long)(SamplingParameters.pChannelNo) + (long)(sizeof(Int16))) = (Int16)1;
-                    (*SamplingParameters.pHighLimit) = (double)(20.0);		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
+                    (*SamplingParameters.pHighLimit) = 20.0;		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
                     *(double*)((long)(SamplingParameters.pHighLimit) + (long)(sizeof(double))) = (double)(20);
                     *SamplingParameters.pLowLimit = (double)(-20);		// Unit: EU(Engineering Unit,V, Pa,), Float, Low < High
                     *(double*)((long)(SamplingParameters.pLowLimit) + (long)(sizeof(double))) = (double)(-20);
@@ -311,7 +311,7 @@ namespace TestDAQ_CSharp
                     SamplingParameters.DeviceNo = 0;          /* Unit: NA */
                     *SamplingParameters.pChannelNo = (Int16)0;         	// Unit: NA, Integer,  0 <= pChannelNo[2] <= 15 or 32767(ALL CHANNELS)
                     *(Int16*)((long)(SamplingParameters.pChannelNo) + (long)(sizeof(Int16))) = (Int16)1;
-                    (*SamplingParameters.pHighLimit) = (double)(2.0);		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
+                    (*SamplingParameters.pHighLimit) = 2.0;		// Unit: EU(Engineering Unit,V, Pa,), Float, High > Low
                     *(double*)((long)(SamplingParameters.pHighLimit) + (long)(sizeof(double))) = (double)(2);
                     *SamplingParameters.pLowLimit = (double)(-2);		// Unit: EU(Engineering Unit,V, Pa,), Float, Low < High
                     *(double*)((long)(SamplingParameters.pLowLimit) + (long)(sizeof(double))) = (double)(-2);
@@ -472,7 +472,7 @@ namespace TestDAQ_CSharp
             {// 8-bit unsigned integer
                 for (i = 0; i < SamplingParameters.RecordLength; i++)
                 {
-                    Datum = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize));
+                    Datum = *(DAQData.ppRecordData + (i * SingleSampleSize));
                     // 8-bit samples are unsigned with 128 as zero: 0 gives minus the high limit
                     // and 255 gives 127/128 of it.
                     Datum = (Datum - 128.0) / 128.0 * *SamplingParameters.pHighLimit;
@@ -482,9 +482,9 @@ namespace TestDAQ_CSharp
                 {
                     for (i = 0; i < SamplingParameters.RecordLength; i++)
                     {
-                        Datum = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 1));
+                        Datum = *(DAQData.ppRecordData + (i * SingleSampleSize + 1));
                         // The second double of pHighLimit is channel B's limit.
-                        Datum = (Datum - 128.0) / 128.0 * *((double*)SamplingParameters.pHighLimit + 1);
+                        Datum = (Datum - 128.0) / 128.0 * *(SamplingParameters.pHighLimit + 1);
                         pADC_DataInEU_2[i] = Datum;
                     }//End Of i
                 }//End Of SamplingChannels > 1
@@ -494,8 +494,8 @@ namespace TestDAQ_CSharp
                 for (i = 0; i < SamplingParameters.RecordLength; i++)
                 {
                     // The low byte goes first, matching the little-endian overlay of w0.
-                    InRecord.ch0 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize));
-                    InRecord.ch1 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 1));
+                    InRecord.ch0 = *(DAQData.ppRecordData + (i * SingleSampleSize));
+                    InRecord.ch1 = *(DAQData.ppRecordData + (i * SingleSampleSize + 1));
                     // Adding 32768 in 16-bit unsigned arithmetic flips the sign bit, so the
                     // two's-complement sample becomes offset binary, and the lines below subtract
                     // 32768 again. Example: raw 0xFFFF (-1) becomes 32767, giving -1/32768 of the
@@ -510,11 +510,11 @@ namespace TestDAQ_CSharp
                     for (i = 0; i < SamplingParameters.RecordLength; i++)
                     {
                         // Channel B's 16-bit sample occupies bytes 2 and 3 of each frame.
-                        InRecord.ch0 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 2));
-                        InRecord.ch1 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 3));
+                        InRecord.ch0 = *(DAQData.ppRecordData + (i * SingleSampleSize + 2));
+                        InRecord.ch1 = *(DAQData.ppRecordData + (i * SingleSampleSize + 3));
                         InRecord.w0 = (ushort)(InRecord.w0 + 32768);
                         Datum = InRecord.w0;
-                        Datum = (Datum - 32768.0) / 32768.0 * *((double*)SamplingParameters.pHighLimit + 1);
+                        Datum = (Datum - 32768.0) / 32768.0 * *(SamplingParameters.pHighLimit + 1);
                         pADC_DataInEU_2[i] = Datum;
                     }//End Of i
                 }//End Of SamplingChannels > 1
@@ -523,14 +523,14 @@ namespace TestDAQ_CSharp
             {// 24-bit signed integer
                 for (i = 0; i < SamplingParameters.RecordLength; i++)
                 {
-                    InRecord.ch0 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize));
-                    InRecord.ch1 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 1));
-                    InRecord.ch2 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 2));
+                    InRecord.ch0 = *(DAQData.ppRecordData + (i * SingleSampleSize));
+                    InRecord.ch1 = *(DAQData.ppRecordData + (i * SingleSampleSize + 1));
+                    InRecord.ch2 = *(DAQData.ppRecordData + (i * SingleSampleSize + 2));
                     // This is the same offset step on 24 bits. The mask drops the carry into the
                     // top byte, and since ch3 is never written, that byte must stay zero for every
                     // later sample. Example: raw 0xFFFFFF becomes 0x7FFFFF (8388607), giving
                     // -1/8388608 of the high limit. Raw 0x000001 becomes 0x800001.
-                    InRecord.dw = (UInt32)(InRecord.dw + 8388608) & 0x00FFFFFF;
+                    InRecord.dw = (InRecord.dw + 8388608) & 0x00FFFFFF;
                     Datum = InRecord.dw;
                     Datum = (Datum - 8388608.0) / 8388608.0 * *SamplingParameters.pHighLimit;
                     pADC_DataInEU_1[i] = Datum;
@@ -539,12 +539,12 @@ namespace TestDAQ_CSharp
                 {
                     for (i = 0; i < SamplingParameters.RecordLength; i++)
                     {
-                        InRecord.ch0 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 3));
-                        InRecord.ch1 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 4));
-                        InRecord.ch2 = *((byte*)DAQData.ppRecordData + (i * SingleSampleSize + 5));
-                        InRecord.dw = (UInt32)(InRecord.dw + 8388608) & 0x00FFFFFF;
+                        InRecord.ch0 = *(DAQData.ppRecordData + (i * SingleSampleSize + 3));
+                        InRecord.ch1 = *(DAQData.ppRecordData + (i * SingleSampleSize + 4));
+                        InRecord.ch2 = *(DAQData.ppRecordData + (i * SingleSampleSize + 5));
+                        InRecord.dw = (InRecord.dw + 8388608) & 0x00FFFFFF;
                         Datum = InRecord.dw;
-                        Datum = (Datum - 8388608.0) / 8388608.0 * *((double*)SamplingParameters.pHighLimit + 1);
+                        Datum = (Datum - 8388608.0) / 8388608.0 * *(SamplingParameters.pHighLimit + 1);
                         pADC_DataInEU_2[i] = Datum;
                     }//End Of i
                 }//End Of SamplingChannels > 1
@@ -638,7 +638,7 @@ namespace TestDAQ_CSharp
                                 {
                                     for (j = 0; j < SamplingParameters.RecordLength; j++)
                                     {
-                                        pADC_DataInEU_2[j] = *((double*)DAQData.pCalibratedData + j + SamplingParameters.RecordLength);
+                                        pADC_DataInEU_2[j] = *(DAQData.pCalibratedData + j + SamplingParameters.RecordLength);
                                     }//End Of j
                                 }//End Of SamplingChannels > 1
                             }
@@ -714,11 +714,11 @@ namespace TestDAQ_CSharp
             if (SamplingParameters.SamplingChannels > 1)
             {
                 x0 = DisplayArea.X;
-                y0 = DisplayArea.Y + DisplayArea.Height / 2 - (int)(pADC_DataInEU_2[0] / *((double*)SamplingParameters.pHighLimit + 1) * DisplayArea.Height / 2.0);
+                y0 = DisplayArea.Y + DisplayArea.Height / 2 - (int)(pADC_DataInEU_2[0] / *(SamplingParameters.pHighLimit + 1) * DisplayArea.Height / 2.0);
                 for (i = 1; i < SamplingParameters.RecordLength; i++)
                 {
                     x1 = DisplayArea.X + (int)((double)(i) / (SamplingParameters.RecordLength - 1) * DisplayArea.Width);
-                    y1 = DisplayArea.Y + DisplayArea.Height / 2 - (int)(pADC_DataInEU_2[i] / *((double*)SamplingParameters.pHighLimit + 1) * DisplayArea.Height / 2.0);
+                    y1 = DisplayArea.Y + DisplayArea.Height / 2 - (int)(pADC_DataInEU_2[i] / *(SamplingParameters.pHighLimit + 1) * DisplayArea.Height / 2.0);
                     e.Graphics.DrawLine(RedPen, x0, y0, x1, y1);
                     x0 = x1;
                     y0 = y1;
